@@ -109,6 +109,7 @@ public class CupidController : MonoBehaviour {
 					// Cooldown is the reciprocal of the shot rate, e.g. 1 arrow per second gives 1
 					// second; a rate of 0 makes the cooldown infinite.
 					_TimeToNextShoot = 1 / ShootingVelocity;
+					_CupidState = ECupidState.Shoot;
 					_Animator.SetBool("IsShoot", true);
 					// The arrow is released when the shooting clip ends; _ShootingLong stays 0 if
 					// no clip name contains "CupidShooting", so the arrow then comes out on the
