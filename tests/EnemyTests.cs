@@ -58,11 +58,9 @@ public class EnemyTests : SceneTest
 	[Fact]
 	public void CupidPatrolsTurnsAtAWallAndItsArrowFreezesTheHero()
 	{
-		Level.Box("Ground", 500, -10, 1000, 20);
 		Level.Box("Wall", 130, 100, 10, 40);
-		var hero = Level.Hero(0, 0);
+		var hero = LevelWithHero(0, 0, out _);
 		hero.heartPrefab = Engine.Prefab("Heart");
-		Level.MainCamera(hero.transform, 1000, 400);
 		var arrow = Engine.Prefab("Arrow");
 		arrow.AddComponent<CupidArrowController>();
 		var cupid = Level.Box("Cupid", 100, 100, 16, 16, "Enemy");
@@ -105,10 +103,7 @@ public class EnemyTests : SceneTest
 	[Fact]
 	public void GirlWalksBlinksTurnsLovesTheHeroAndTakesHisNotes()
 	{
-		SceneManager.LoadScene("Level01");
-		Level.Box("Ground", 500, -10, 1000, 20);
-		var hero = Level.Hero(200, 0);
-		var camera = Level.MainCamera(hero.transform, 1000, 400);
+		var hero = LevelWithHero(200, 0, out var camera);
 		var girl = Girl(100, false);
 		var animator = girl.GetComponent<Animator>();
 		Level.Run(0.05f);
@@ -143,10 +138,7 @@ public class EnemyTests : SceneTest
 	[Fact]
 	public void LaserCyclesThroughItsStatesAndAHitCostsItsPenalty()
 	{
-		SceneManager.LoadScene("Level01");
-		Level.Box("Ground", 500, -10, 1000, 20);
-		var hero = Level.Hero(0, 0);
-		var camera = Level.MainCamera(hero.transform, 1000, 400);
+		var hero = LevelWithHero(0, 0, out var camera);
 		var laser = Level.Box("Laser", 300, 50, 16, 16, "Enemy");
 		var sprite = laser.AddComponent<SpriteRenderer>();
 		sprite.color = Color.green;

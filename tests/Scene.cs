@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -13,6 +14,16 @@ public abstract class SceneTest
 	}
 
 	protected static GameManager GM { get { return GameManager.Instance; } }
+
+	/// <summary>Level01 with ground at y 0, the hero standing at x, y and the camera following him.</summary>
+	protected static PlayerController2d LevelWithHero(float x, float y, out CameraController camera)
+	{
+		SceneManager.LoadScene("Level01");
+		Level.Box("Ground", 500, -10, 1000, 20);
+		var hero = Level.Hero(x, y);
+		camera = Level.MainCamera(hero.transform, 1000, 400);
+		return hero;
+	}
 
 	/// <summary>Runs frames of 1/60 s until the condition holds; false if it did not within the seconds.</summary>
 	protected static bool RunUntil(Func<bool> condition, float seconds)
