@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
@@ -115,14 +114,13 @@ namespace UnityEngine
 			return Engine.Live().Where(g => g.tag == tag).ToArray();
 		}
 
-		/// <summary>Calls the method of that name on each script of this object, public or private.</summary>
-		public void SendMessage(string methodName, object value = null)
+		/// <summary>Calls the method of that name without parameters on each script of this object, public or private.</summary>
+		public void SendMessage(string methodName)
 		{
-			var args = value == null ? new object[0] : new[] { value };
 			foreach (var script in components.OfType<MonoBehaviour>().ToArray())
 			{
-				var method = Engine.FindMethod(script.GetType(), methodName, args.Length);
-				if (method != null) method.Invoke(script, args);
+				var method = Engine.FindMethod(script.GetType(), methodName, 0);
+				if (method != null) method.Invoke(script, null);
 			}
 		}
 	}
@@ -136,7 +134,7 @@ namespace UnityEngine
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
 		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
-		public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
+		public void SendMessage(string methodName) { gameObject.SendMessage(methodName); }
 	}
 
 	public class Behaviour : Component
@@ -195,12 +193,6 @@ namespace UnityEngine
 		{
 			_position += delta;
 			foreach (var child in children) child.Shift(delta);
-		}
-
-		public Vector3 localPosition
-		{
-			get { return _parent == null ? _position : _position - _parent._position; }
-			set { position = _parent == null ? value : _parent._position + value; }
 		}
 
 		/// <summary>Setting the parent keeps the world position.</summary>
