@@ -33,11 +33,6 @@ public static class Level
 		return box;
 	}
 
-	public static T With<T>(this GameObject go) where T : Component
-	{
-		return go.GetComponent<T>() ?? go.AddComponent<T>();
-	}
-
 	public static AudioClip Clip(string name)
 	{
 		return new AudioClip { name = name };

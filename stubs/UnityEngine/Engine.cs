@@ -42,11 +42,9 @@ namespace UnityEngine
 			{
 				if (script.started && Runs(script)) Call(script, "Update");
 			}
-			Invocation due;
-			while ((due = invokes.Where(i => i.due <= Time.time).OrderBy(i => i.due).FirstOrDefault()) != null)
+			foreach (var due in invokes.Where(i => i.due <= Time.time).OrderBy(i => i.due).ToList())
 			{
-				invokes.Remove(due);
-				if (!due.target.destroyed) Call(due.target, due.method);
+				if (invokes.Remove(due) && !due.target.destroyed) Call(due.target, due.method);
 			}
 			foreach (var coroutine in coroutines.ToList())
 			{
