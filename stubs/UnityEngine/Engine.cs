@@ -98,7 +98,7 @@ namespace UnityEngine
 			return !script.destroyed && script.enabled && script.gameObject.InScene && script.gameObject.activeInHierarchy;
 		}
 
-		internal static MethodInfo FindMethod(Type type, string name, int argumentCount)
+		private static MethodInfo FindMethod(Type type, string name, int argumentCount)
 		{
 			for (; type != null && type != typeof(MonoBehaviour); type = type.BaseType)
 			{
@@ -110,7 +110,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		private static void Call(MonoBehaviour script, string name)
+		internal static void Call(MonoBehaviour script, string name)
 		{
 			var method = FindMethod(script.GetType(), name, 0);
 			if (method == null) return;

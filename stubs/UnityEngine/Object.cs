@@ -117,11 +117,7 @@ namespace UnityEngine
 		/// <summary>Calls the method of that name without parameters on each script of this object, public or private.</summary>
 		public void SendMessage(string methodName)
 		{
-			foreach (var script in components.OfType<MonoBehaviour>().ToArray())
-			{
-				var method = Engine.FindMethod(script.GetType(), methodName, 0);
-				if (method != null) method.Invoke(script, null);
-			}
+			foreach (var script in components.OfType<MonoBehaviour>().ToArray()) Engine.Call(script, methodName);
 		}
 	}
 
