@@ -14,6 +14,7 @@ public class AudioController : MonoBehaviour
     public AudioClip waterOut;
     public AudioClip sing;
     public AudioClip laser;
+    public AudioClip arrow;
 
     private AudioSource _audioSource;
 

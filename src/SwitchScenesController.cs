@@ -133,6 +133,7 @@ public class SwitchScenesController : CacheMonoBehaviour {
     }
 
     public void ShowAltText(string text) {
+        ShowMessage(text);
     }
 
     public void ChangeControlElements(string element) {

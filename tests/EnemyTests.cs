@@ -79,6 +79,7 @@ public class EnemyTests : SceneTest
 
 		Assert.True(RunUntil(() => hero.IsDisabled(), 2));
 		Assert.Equal(Color.red, hero.GetComponent<SpriteRenderer>().color);
+		Assert.Contains(hero.GetComponent<AudioSource>().played, clip => clip.name == "arrow");
 		Assert.NotNull(hero.transform.Find("Heart"));
 		Assert.Null(GameObject.Find("Arrow"));
 		Level.Run(1);

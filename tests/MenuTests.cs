@@ -66,6 +66,9 @@ public class MenuTests : SceneTest
 		Assert.Equal(1, _menu.transform.childCount);
 		Assert.Equal("Sign in to see the leaderboard", _menu.GetComponentInChildren<Text>().text);
 		Assert.Equal(2, service.Shown.Count);
+		_switcher.ShowAltText("Coming soon");
+		Assert.Equal(1, _menu.transform.childCount);
+		Assert.Equal("Coming soon", _menu.GetComponentInChildren<Text>().text);
 
 		Engine.Press(KeyCode.Space);
 		Engine.Frame();
