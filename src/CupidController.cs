@@ -163,9 +163,7 @@ public class CupidController : MonoBehaviour {
 	/// </summary>
 	private void CalculateNewPosition(out Vector2 newPosition, out Vector2 deltaPosition)
 	{
-		// The step uses fixedDeltaTime even though this runs in Update, so the step per frame is
-		// fixed and does not follow the frame time.
-		deltaPosition = _Velocity * Time.fixedDeltaTime;
+		deltaPosition = _Velocity * Time.deltaTime;
 		newPosition = new Vector2()
 		{
 			x = _Rigidbody.position.x + deltaPosition.x,

@@ -104,7 +104,7 @@ public class DrumController : MonoBehaviour {
 					_currentNote.transform.position = _center + new Vector3(
 							axis_x * Mathf.Cos(_currentNoteAngle * _speed) * _currentNoteProximity * _radius,
 							Mathf.Sin(_currentNoteAngle * _speed) * _currentNoteProximity * _radius,
-							_currentNote.transform.position.z
+							0
 						);
 				}
 				

@@ -54,9 +54,6 @@ public class ElevatorController : CacheMonoBehaviour {
 		// time.
 		Time.timeScale = GameManager.TimeScaleAlmostPause;
 		CacheAnimator.enabled = false;
-		// The animator speed is multiplied by 1/timeScale so the door clips play at normal
-		// real-time speed while the game is near paused.
-		CacheAnimator.SetFloat("Speed", 1 / Time.timeScale);
 		InvokeRealTime("PlayBellSound", 0.5f);
 	}
 
@@ -83,6 +80,10 @@ public class ElevatorController : CacheMonoBehaviour {
 			SoundManager.PlaySound(OpenSound);
 		}
 		CacheAnimator.enabled = true;
+		// The animator speed is multiplied by 1/timeScale so the door clips play at normal
+		// real-time speed while the game is near paused; it is set once the animator is enabled,
+		// as a disabled one keeps no parameters.
+		CacheAnimator.SetFloat("Speed", 1 / Time.timeScale);
 		CacheAnimator.SetBool("Opening", true);
 		CacheAnimator.SetBool("Closing", false);
 		InvokeRealTime("SetClose", _openLength);

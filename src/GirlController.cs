@@ -173,9 +173,7 @@ public class GirlController : MonoBehaviour {
 	
 	private void CalculateNewPosition(out Vector2 newPosition, out Vector2 deltaPosition)
 	{
-		// Uses the fixed timestep although this runs in Update, so the step per frame does not
-		// follow the frame rate.
-		deltaPosition = _Velocity * Time.fixedDeltaTime;
+		deltaPosition = _Velocity * Time.deltaTime;
 		newPosition = new Vector2();
 		newPosition.x = _Rigidbody.position.x + deltaPosition.x;
 		newPosition.y = _Rigidbody.position.y + deltaPosition.y;

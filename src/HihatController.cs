@@ -10,6 +10,7 @@ public class HihatController : MonoBehaviour {
 	
 	private float _leftSideX;
 	private float _rightSideX;
+	private float _bottomOffsetY;
 	
 	private float _pressedDuration;
 	private Status _currentStatus;
@@ -42,6 +43,9 @@ public class HihatController : MonoBehaviour {
 		// hi-hat falls.
 		_leftSideX= _collider.bounds.min.x;
 		_rightSideX = _collider.bounds.max.x;
+		// The bottom is kept relative to the position, as a disabled collider has empty bounds
+		// while falling.
+		_bottomOffsetY = _collider.bounds.min.y - transform.position.y;
 	}
 	
 	bool checkUpperCollision() {
@@ -69,7 +73,7 @@ public class HihatController : MonoBehaviour {
 	}
 	
 	bool checkBottomCollision() {
-		Vector2 start = new Vector2((_leftSideX + _rightSideX) / 2, _collider.bounds.min.y);
+		Vector2 start = new Vector2((_leftSideX + _rightSideX) / 2, transform.position.y + _bottomOffsetY);
 		int layerMask = ~LayerMask.GetMask("Player", "OneWayPlatform", "Ignore Raycast", "Water", "Enemy", "Notes");
 		RaycastHit2D hit = Physics2D.Raycast(start, -Vector2.up, _rayBottomDistance, layerMask);
 		if(hit.collider != null) {
@@ -111,9 +115,8 @@ public class HihatController : MonoBehaviour {
 			}
 		} else if (status == Status.Falling) {
 			Vector3 pos = transform.position;
-			// Speed grows by fallAcceleration each frame, not per second, so the fall depends on
-			// the frame rate.
-			_fallSpeed += fallAcceleration;
+			// Speed grows by fallAcceleration per second.
+			_fallSpeed += fallAcceleration * Time.deltaTime;
 			transform.position = new Vector3(pos.x, pos.y - (_fallSpeed * Time.deltaTime), pos.z);
 		} else if (status == Status.Fallen) {
 			Vector3 pos = transform.position;
@@ -122,7 +125,7 @@ public class HihatController : MonoBehaviour {
 				transform.position = _initialPosition;
 				switchStatus(Status.Normal);
 			} else  {
-				_fallSpeed -= fallAcceleration;
+				_fallSpeed -= fallAcceleration * Time.deltaTime;
 				if(_fallSpeed <= 0) {
 					// Keeps the upward speed positive so the return never stalls or reverses.
 					_fallSpeed = fallAcceleration;

@@ -943,6 +943,7 @@ public class PlayerController2d : MonoBehaviour {
 		_blinking = false;
 		GetComponent<Animator>().enabled = true;
 		_movementState = MovementState.Platform;
+		_sprite.sortingOrder = order;
 
 		return true;
 	}

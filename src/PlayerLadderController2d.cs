@@ -21,12 +21,13 @@ public class PlayerLadderController2d : MonoBehaviour
 	{
 		if (col.gameObject.tag == "Ladder")
 		{
+			// Animator speed is saved on entry so it can be restored on exit and while moving; the
+			// climb pose freezes at speed 0 when idle, so a second ladder entered meanwhile keeps it.
+			if (!_onLadder)
+				_animatorSpeedStore = _animator.speed;
 			_playerController.enabled = false;
 			_onLadder = true;
 			_animator.SetTrigger("Climbing State");
-			// Animator speed is saved on entry so it can be restored on exit and while moving; the
-			// climb pose freezes at speed 0 when idle.
-			_animatorSpeedStore = _animator.speed;
 		}
 	}
 

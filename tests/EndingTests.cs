@@ -136,11 +136,11 @@ public class EndingTests : SceneTest
 
 		Engine.Frame();
 		Assert.Equal((GameManager.TimeScaleAlmostPause, false), (Time.timeScale, animator.enabled));
-		Assert.InRange(animator.GetFloat("Speed"), 999.9f, 1000.1f);
 		Level.Run(0.55f);
 		Assert.Equal(new[] { "Bell" }, SoundManager.Sounds.Select(s => s.Name));
 		Level.Run(0.5f);
 		Assert.Equal((true, true, false), (animator.enabled, animator.GetBool("Opening"), hero.gameObject.activeSelf));
+		Assert.InRange(animator.GetFloat("Speed"), 999.9f, 1000.1f);
 		Level.Run(1);
 		Assert.Equal((true, true, true), (animator.GetBool("Closing"), hero.gameObject.activeSelf, hero.IsDisabled()));
 		Assert.Null(SoundManager.CurrentMusic);

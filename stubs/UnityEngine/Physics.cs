@@ -11,7 +11,10 @@ namespace UnityEngine
 		public bool isTrigger;
 		public Vector2 offset;
 
-		public abstract Bounds bounds { get; }
+		/// <summary>Empty while the collider is disabled or its object inactive, as in Unity.</summary>
+		public Bounds bounds { get { return enabled && gameObject.activeInHierarchy ? Box : new Bounds(); } }
+
+		protected abstract Bounds Box { get; }
 	}
 
 	public class BoxCollider2D : Collider2D
@@ -19,7 +22,7 @@ namespace UnityEngine
 		public Vector2 size = new Vector2(1, 1);
 
 		/// <summary>Centred on the object's position plus the offset.</summary>
-		public override Bounds bounds
+		protected override Bounds Box
 		{
 			get { return new Bounds(transform.position + (Vector3)offset, new Vector3(size.x, size.y, 0)); }
 		}
@@ -30,7 +33,7 @@ namespace UnityEngine
 		public Vector2[] points = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
 
 		/// <summary>The box around the points, placed at the object's position plus the offset.</summary>
-		public override Bounds bounds
+		protected override Bounds Box
 		{
 			get
 			{
