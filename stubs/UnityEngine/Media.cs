@@ -19,7 +19,6 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
-		// Parameters set while the animator is disabled are lost, as in Unity.
 		private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
 
 		public float speed = 1;
@@ -28,13 +27,16 @@ namespace UnityEngine
 		/// <summary>The hash of the state last started with Play (read by the host).</summary>
 		public int playedState;
 
-		public void SetFloat(string name, float value) { if (enabled) _parameters[name] = value; }
-		public void SetInteger(string name, int value) { if (enabled) _parameters[name] = value; }
-		public void SetBool(string name, bool value) { if (enabled) _parameters[name] = value; }
-		public void SetTrigger(string name) { if (enabled) _parameters[name] = true; }
+		public void SetFloat(string name, float value) { Set(name, value); }
+		public void SetInteger(string name, int value) { Set(name, value); }
+		public void SetBool(string name, bool value) { Set(name, value); }
+		public void SetTrigger(string name) { Set(name, true); }
 		public float GetFloat(string name) { return _parameters.TryGetValue(name, out var v) ? (float)v : 0f; }
 		public int GetInteger(string name) { return _parameters.TryGetValue(name, out var v) ? (int)v : 0; }
 		public bool GetBool(string name) { return _parameters.TryGetValue(name, out var v) && (bool)v; }
+
+		// Parameters set while the animator is disabled are lost, as in Unity.
+		private void Set(string name, object value) { if (enabled) _parameters[name] = value; }
 
 		public void Play(int stateNameHash) { playedState = stateNameHash; }
 
