@@ -85,51 +85,51 @@ public class CameraController : MonoBehaviour
         }
 
         // установка начальной позиции камеры
-        var x = transform.position.y;
-        var y = transform.position.x;
+        var y = transform.position.y;
+        var x = transform.position.x;
         // Start snaps horizontally to the target when it is outside the margin, while Update eases
         // toward it instead.
-        if (Mathf.Abs(y - target.position.x) > Margin.x)
+        if (Mathf.Abs(x - target.position.x) > Margin.x)
         {
-            y = target.position.x;
+            x = target.position.x;
         }
         var index = getCameraLevel();
         if (index >= 0)
         {
-            x = cameraLevels[index].position.y;
+            y = cameraLevels[index].position.y;
         }
         // Half width is derived from orthographic half height and aspect: size 5 on 1920x1080
         // gives about 8.9.
         var cameraHalfWidth = _camera.orthographicSize*((float) Screen.width/Screen.height);
         // Clamping keeps the view inside Bounds; if Bounds is narrower than the view, min exceeds
         // max and Clamp returns the lower limit.
-        y = Mathf.Clamp(y, _min.x + cameraHalfWidth, _max.x - cameraHalfWidth);
-        x = Mathf.Clamp(x, _min.y + _camera.orthographicSize, _max.y - _camera.orthographicSize);
+        x = Mathf.Clamp(x, _min.x + cameraHalfWidth, _max.x - cameraHalfWidth);
+        y = Mathf.Clamp(y, _min.y + _camera.orthographicSize, _max.y - _camera.orthographicSize);
 
-        transform.position = new Vector3(y, x, transform.position.z);
+        transform.position = new Vector3(x, y, transform.position.z);
     }
 
     public void Update()
     {
         // установка позиции камеры при движении
-        var x = transform.position.y;
-        var y = transform.position.x;
-        if (Mathf.Abs(y - target.position.x) > Margin.x)
+        var y = transform.position.y;
+        var x = transform.position.x;
+        if (Mathf.Abs(x - target.position.x) > Margin.x)
         {
             // Lerp by Smoothing times deltaTime moves a fraction of the gap each frame, so
             // following slows as it closes.
-            y = Mathf.Lerp(y, target.position.x, Smoothing.x*Time.deltaTime);
+            x = Mathf.Lerp(x, target.position.x, Smoothing.x*Time.deltaTime);
         }
         var index = getCameraLevel();
         if (index >= 0)
         {
-            x = Mathf.Lerp(x, cameraLevels[index].position.y, Smoothing.y*Time.deltaTime);
+            y = Mathf.Lerp(y, cameraLevels[index].position.y, Smoothing.y*Time.deltaTime);
         }
         var cameraHalfWidth = _camera.orthographicSize*((float) Screen.width/Screen.height);
-        y = Mathf.Clamp(y, _min.x + cameraHalfWidth, _max.x - cameraHalfWidth);
-        x = Mathf.Clamp(x, _min.y + _camera.orthographicSize, _max.y - _camera.orthographicSize);
+        x = Mathf.Clamp(x, _min.x + cameraHalfWidth, _max.x - cameraHalfWidth);
+        y = Mathf.Clamp(y, _min.y + _camera.orthographicSize, _max.y - _camera.orthographicSize);
 
-        transform.position = new Vector3(y, x, transform.position.z);
+        transform.position = new Vector3(x, y, transform.position.z);
 
         // Смена музыки при перемещении камеры
         if (_musicEnabled && index != _currentCameraLevel && index > -1)
