@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class StartScreenController : MonoBehaviour {
 
-	private GameManager GM { get { return (GameManager)GameManager.Instance; } }
+	private GameManager GM { get { return GameManager.Instance; } }
 
 	//Awake Called when the script instance is being loaded.
 	//Start Called on the frame when a script is enabled just before any of the Update methods are called the first time.
