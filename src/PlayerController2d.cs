@@ -178,7 +178,7 @@ public class PlayerController2d : MonoBehaviour {
 
 		if (horizontalInput != 0f)
 		{
-			_directionRight = (horizontalInput > 0f) ? true : false;
+			_directionRight = horizontalInput > 0f;
 		}
 
 		// Direction is still recorded above before input is cleared, so the heart spawned on
@@ -205,16 +205,16 @@ public class PlayerController2d : MonoBehaviour {
 				Vector2 rayUp = new Vector2(_collider.bounds.center.x - 1, _collider.bounds.center.y);
 				int layerUp = LayerMask.GetMask("Ladder");
 				RaycastHit2D hitUp = Physics2D.Raycast(rayUp, Vector2.up, 1f, layerUp);
-				bool isTrueUp = hitUp.collider != null;
+				bool isLadderUp = hitUp.collider != null;
 				Debug.DrawRay(rayUp, Vector2.up, Color.blue);
 
 				Vector2 rayDown = new Vector2(_collider.bounds.center.x - 1, _collider.bounds.min.y);
 				int layerDown = LayerMask.GetMask("Ladder");
 				RaycastHit2D hitDown = Physics2D.Raycast(rayDown, -Vector2.up, 1f, layerDown);
-				bool isTrueDown = hitDown.collider != null;
+				bool isLadderDown = hitDown.collider != null;
 				Debug.DrawRay(rayDown, -Vector2.up, Color.blue);
 
-				if (_canClimb && verticalInput > 0f && isTrueUp)
+				if (_canClimb && verticalInput > 0f && isLadderUp)
 				{
 					_movementState = MovementState.Ladder;
 					// Sorting order 1 draws the hero behind other sprites while on a ladder; every
@@ -222,7 +222,7 @@ public class PlayerController2d : MonoBehaviour {
 					_sprite.sortingOrder = 1;
 				}
 				else
-				if (_canClimb && verticalInput < 0f && isTrueDown)
+				if (_canClimb && verticalInput < 0f && isLadderDown)
 				{
 					_movementState = MovementState.Ladder;
 					_sprite.sortingOrder = 1;
@@ -302,14 +302,13 @@ public class PlayerController2d : MonoBehaviour {
 				break;
 
 			case MovementState.Platform:
-				float platformHorizontalInput = horizontalInput;
-				_animator.SetFloat("Current Speed", platformHorizontalInput);
-				if (platformHorizontalInput != 0f)
+				_animator.SetFloat("Current Speed", horizontalInput);
+				if (horizontalInput != 0f)
 				{
-					_animator.SetFloat("Previous Speed", platformHorizontalInput);
+					_animator.SetFloat("Previous Speed", horizontalInput);
 				}
 
-				_velocity.x = platformHorizontalInput * runVelocity;
+				_velocity.x = horizontalInput * runVelocity;
 				// apply gravity before moving
 				if (_controller.isGrounded && isJump)
 				{
@@ -355,27 +354,25 @@ public class PlayerController2d : MonoBehaviour {
 				break;
 
 			case MovementState.JumpFromLadder:
-				float fromHorizontalInput = horizontalInput;
 				_velocity.y += fallAcceleration * Time.deltaTime;
-				_animator.SetFloat("Current Speed", fromHorizontalInput);
-				if (fromHorizontalInput != 0f)
+				_animator.SetFloat("Current Speed", horizontalInput);
+				if (horizontalInput != 0f)
 				{
-					_animator.SetFloat("Previous Speed", fromHorizontalInput);
+					_animator.SetFloat("Previous Speed", horizontalInput);
 				}
-				_velocity.x = fromHorizontalInput * runVelocity;
+				_velocity.x = horizontalInput * runVelocity;
 				Vector3 fromVelocity = _velocity * Time.deltaTime;
 
 				_controller.move(fromVelocity);
 				break;
 
 			case MovementState.JumpOnLadder:
-				float onHorizontalInput = horizontalInput;
-				_animator.SetFloat("Current Speed", onHorizontalInput);
-				if (onHorizontalInput != 0f)
+				_animator.SetFloat("Current Speed", horizontalInput);
+				if (horizontalInput != 0f)
 				{
-					_animator.SetFloat("Previous Speed", onHorizontalInput);
+					_animator.SetFloat("Previous Speed", horizontalInput);
 				}
-				_animator.SetFloat("Current Speed", onHorizontalInput);
+				_animator.SetFloat("Current Speed", horizontalInput);
 				_velocity.x = 0f;
 				_velocity.y += fallAcceleration * Time.deltaTime;
 				Vector3 onVelocity = _velocity * Time.deltaTime;
@@ -391,17 +388,16 @@ public class PlayerController2d : MonoBehaviour {
 				}
 				else
 				{
-					float drumHorizontalInput = horizontalInput;
-					_animator.SetFloat("Current Speed", drumHorizontalInput);
-					if (drumHorizontalInput != 0f)
+					_animator.SetFloat("Current Speed", horizontalInput);
+					if (horizontalInput != 0f)
 					{
-						_animator.SetFloat("Previous Speed", drumHorizontalInput);
+						_animator.SetFloat("Previous Speed", horizontalInput);
 					}
 
 					if (_controller.isGrounded && isJump)
 					{
 						SetDrumState(false);
-						_velocity.x = drumHorizontalInput * runVelocity;
+						_velocity.x = horizontalInput * runVelocity;
 						_velocity.y = jumpVelocity;
 						Vector3 drumVelocity = _velocity * Time.deltaTime;
 						_controller.move(drumVelocity);
@@ -415,14 +411,13 @@ public class PlayerController2d : MonoBehaviour {
 	{
 		bool isJump = CnInputManager.GetButtonDown("Jump") || Input.GetKeyDown(KeyCode.Space);
 
-		float platformHorizontalInput = horizontalInput;
-		_animator.SetFloat("Current Speed", platformHorizontalInput);
-		if (platformHorizontalInput != 0f)
+		_animator.SetFloat("Current Speed", horizontalInput);
+		if (horizontalInput != 0f)
 		{
-			_animator.SetFloat("Previous Speed", platformHorizontalInput);
+			_animator.SetFloat("Previous Speed", horizontalInput);
 		}
 
-		_velocity.x = platformHorizontalInput * runVelocity;
+		_velocity.x = horizontalInput * runVelocity;
 
 		if (_controller.isGrounded && isJump)
 		{
