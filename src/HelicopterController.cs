@@ -99,7 +99,7 @@ public class HelicopterController : MonoBehaviour
 		waitingLevel = HelicopterLevel.No;
         _landPosition = helicopter.transform.position.y;
 		// The helicopter starts 200 units above its pad, matching HelicopterLevel.No.
-		helicopter.transform.position = new Vector3(helicopter.transform.position.x, _landPosition + 200 ,helicopter.transform.position.z);
+		helicopter.transform.position = new Vector3(helicopter.transform.position.x, _landPosition + (int)HelicopterLevel.No ,helicopter.transform.position.z);
         sound = helicopter.GetComponent<AudioSource>();
     }
 
@@ -174,7 +174,7 @@ public class HelicopterController : MonoBehaviour
             case HelicopterLevel.Landed:
                 if (value < landedScore)
                 {
-                    _destination = _landPosition + 30;
+                    _destination = _landPosition + (int)HelicopterLevel.Jumped;
                     waitingLevel = HelicopterLevel.Jumped;
                     return HelicopterState.UnLanding;
                 }
@@ -182,7 +182,7 @@ public class HelicopterController : MonoBehaviour
             case HelicopterLevel.Jumped:
                 if (value < jumpedScore)
                 {
-                    _destination = _landPosition + 100;
+                    _destination = _landPosition + (int)HelicopterLevel.DoubleJumped;
                     waitingLevel = HelicopterLevel.DoubleJumped;
                     return HelicopterState.UnLanding;
                 }
@@ -197,13 +197,13 @@ public class HelicopterController : MonoBehaviour
             case HelicopterLevel.DoubleJumped:
                 if (value < doubleJumpedScore)
                 {
-                    _destination = _landPosition + 200;
+                    _destination = _landPosition + (int)HelicopterLevel.No;
                     waitingLevel = HelicopterLevel.No;
                     return HelicopterState.UnLanding;
                 }
                 if (value >= jumpedScore)
                 {
-                    _destination = _landPosition + 30;
+                    _destination = _landPosition + (int)HelicopterLevel.Jumped;
                     waitingLevel = HelicopterLevel.Jumped;
                     return HelicopterState.Landing;
                 }
@@ -211,7 +211,7 @@ public class HelicopterController : MonoBehaviour
             case HelicopterLevel.No:
                 if (value >= doubleJumpedScore)
                 {
-                    _destination = _landPosition + 100;
+                    _destination = _landPosition + (int)HelicopterLevel.DoubleJumped;
                     waitingLevel = HelicopterLevel.DoubleJumped;
                     return HelicopterState.Landing;
                 }
