@@ -28,15 +28,15 @@ public class MovingPlatformController : MonoBehaviour {
         // platform is below.
         _parent = null;
         if (_characterController.isGrounded) {
-            Bounds bound1 = _boxCollider.bounds;
+            Bounds bounds = _boxCollider.bounds;
             // Narrows the box by 1 on each side. Rays start 2 above its bottom and reach 3 down,
             // covering bottom+2 to bottom-1.
-            bound1.Expand(new Vector2(-2f, 0));
+            bounds.Expand(new Vector2(-2f, 0));
 
             var raysOrigin = new[] {
-                new Vector2(bound1.min.x, bound1.min.y + _offset),
-                new Vector2(bound1.center.x, bound1.min.y + _offset),
-                new Vector2(bound1.max.x, bound1.min.y + _offset),
+                new Vector2(bounds.min.x, bounds.min.y + _offset),
+                new Vector2(bounds.center.x, bounds.min.y + _offset),
+                new Vector2(bounds.max.x, bounds.min.y + _offset),
             };
             foreach (var rayOrigin in raysOrigin) {                
                 RaycastHit2D hit = Physics2D.Raycast(rayOrigin, _vectorDown, _distance, _raycastMask);                
